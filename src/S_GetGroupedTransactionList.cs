@@ -1,0 +1,8 @@
+namespace Ixtetra
+{
+	public struct S_GetGroupedTransactionList
+	{
+		public string datei;
+		public string terminalid;
+	}
+}
