@@ -65,6 +65,54 @@ namespace Ixtetra
 
 	}
 
+	public class cls_Reverse
+	{
+		string _id;
+		string _monto;
+		string _telefonica;
+		string _telefono;
+		string _hora;
+
+		public cls_Reverse(string id, string monto, string telefonica, string telefono, string hora)
+		{
+			_id = id;
+			_monto = monto;
+			_telefonica = telefonica;
+			_telefono = telefono;
+			_hora = hora;
+		}
+
+		public string ID
+		{
+			get { return _id; }
+			set { _id = value; }
+		}
+
+		public string Monto
+		{
+			get { return _monto; }
+			set { _monto = value; }
+		}
+
+		public string Telefonica
+		{
+			get { return _telefonica; }
+			set { _telefonica = value; }
+		}
+
+		public string Telefono
+		{
+			get { return _telefono; }
+			set { _telefono = value; }
+		}
+
+		public string Hora
+		{
+			get { return _hora; }
+			set { _hora = value; }
+		}
+	}
+
 	public class Adapter_Sales_Resum : BaseAdapter<cls_Sale_Resum>
 	{
 		List<cls_Sale_Resum> items;

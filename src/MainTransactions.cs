@@ -308,7 +308,7 @@ namespace Ixtetra
     /// <summary>
     /// Sends raw bytes to a paired Bluetooth printer over RFCOMM.
     /// </summary>
-    public class Send_Print
+    public class Print
     {
         string Result = "0";
         //Variables
@@ -328,9 +328,17 @@ namespace Ixtetra
         int counter;
         volatile bool stopWorker;
 
-        public Send_Print()
+        public Print()
         {
             reader = null;
+        }
+
+        /// <summary>
+        /// Sends text whose characters are one byte each, printer control characters included.
+        /// </summary>
+        public void Send(string PrintName, string data)
+        {
+            Pri(PrintName, System.Text.Encoding.Latin1.GetBytes(data));
         }
         private UUID getUUIDfromString()
         {

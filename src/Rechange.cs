@@ -276,6 +276,86 @@ namespace Ixtetra
 			Toast.MakeText(this, "Intent De Nuevo", ToastLength.Long).Show();
 		}
 
+		//Send the Top-Up of the fields to the Web Service; runs off the UI thread
+		private void Send()
+		{
+			EditText _Phone = FindViewById<EditText>(Resource.Id.txtPhone);
+			EditText _amount = FindViewById<EditText>(Resource.Id.ddlCarrier);
+			string _T_Phone = _Phone.Text.ToString();
+			string _T_amount = _amount.Text.ToString();
+
+			if (_T_Phone == "" || _T_amount == "" || Carrier == null) {
+				RunOnUiThread(() => ch());
+				return;
+			}
+
+			ISharedPreferences Settings = Application.Context.GetSharedPreferences("UserInfo", FileCreationMode.Private);
+			GetMD5 HM = new GetMD5();
+			DateTime DateTimeNow = System.DateTime.Now;
+			string UserName = Settings.GetString("UserName", "");
+			string Password = Settings.GetString("Password", "");
+			string Key = Settings.GetString("_Key", "");
+			string _terminal = Settings.GetString("_terminal", "");
+
+			string localRef = DateTimeNow.ToString("MddHHmmss");
+			string date = DateTimeNow.ToString("ddMMyyyy");
+
+			S_pTopup pTopup = new S_pTopup {
+				q = new S_pTopup_Data {
+					user = UserName,
+					password = Password,
+					terminal = _terminal,
+					hash = HM.Request(UserName, localRef, Password, Key),
+					localRef = localRef,
+					date = date,
+					time = DateTimeNow.ToString("HHmmss"),
+					MSISDNDestination = _T_Phone,
+					operatorId = Carrier,
+					amount = _T_amount + "00",
+					getTicket = "false"
+				}
+			};
+
+			Web_Request WR = new Web_Request();
+			string Response = WR.Send("pTopup", JsonConvert.SerializeObject(pTopup).ToString());
+
+			if (Response == "Timeout") {
+				RunOnUiThread(() => ck());
+			} else if (Response == "" || Response == "ConnectFailure") {
+				RunOnUiThread(() => cj());
+			} else {
+				R_TopUp m = JsonConvert.DeserializeObject<R_TopUp>(Response);
+				if (m.d.TopupResult.resultCode == 20) {
+					SQL ss = new SQL();
+					string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "db_sqlnet.db");
+					ss.insertTransaction(_T_Phone, Carrier, _T_amount, localRef, date, DateTimeSQLite(DateTimeNow), path);
+					RunOnUiThread(() => ci());
+
+					if (Settings.GetString("print_enable", "") == "1") {
+						S_Print PGetTicket = new S_Print {
+							date = DateTimeNow.ToString("yyyy-MM-dd"),
+							localref = localRef,
+							terminalid = _terminal
+						};
+						string Ticket = WR.Send("pGetTicket", JsonConvert.SerializeObject(PGetTicket).ToString());
+
+						string stringToprint = JsonConvert.DeserializeObject<S_Toprint>(Ticket).d;
+						stringToprint = stringToprint.Replace(@"\n", "\n");
+						stringToprint = stringToprint.Replace(@"\B", "\x1B" + "E" + "\x01");
+						stringToprint = stringToprint.Replace(@"\b", "\x1B" + "E" + "\x00");
+						stringToprint = stringToprint.Replace(@"\C", string.Empty);
+						stringToprint = stringToprint.Replace(@"\c", string.Empty);
+						stringToprint += "\x1B" + "d" + "\x04";
+
+						Print Pt = new Print();
+						Pt.Send(Settings.GetString("print_name", ""), stringToprint);
+					}
+				} else {
+					RunOnUiThread(() => MSS(m.d.TopupResult.resultMessage));
+				}
+			}
+		}
+
 		private string DateTimeSQLite(DateTime datetime)
 		{
 			// No zero padding: 5 Mar 2024 09:07:03.045 becomes 2024-3-5 9:7:3.45.

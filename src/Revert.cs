@@ -62,7 +62,7 @@ namespace Ixtetra
             DateTime before30M = DateTimeNow.Add(new System.TimeSpan(-1, 0, 0));
             string before30MString = DateTimeSQLite(before30M);
             string DateTimeNowString = DateTimeSQLite(DateTimeNow);
-            List<Transaction> registered = R.GetReverOption(dbPath, before30MString, DateTimeNowString);
+            IEnumerable<Transaction> registered = R.GetReverOption(dbPath, before30MString, DateTimeNowString);
             foreach (var item in registered)
             {
                 R_List.Add(new cls_Reverse(item.originalOpReference, item.amount, item.operatorId, item.MSISDN, item.originalOpDate));
