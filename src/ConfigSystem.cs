@@ -112,6 +112,9 @@ namespace Ixtetra{
 					sql.insertUserInfo (data, dbPath);
 
 					editor_preferences_logon.PutString("_terminal", _terminal);
+					editor_preferences_logon.PutString("UserName", _username);
+					editor_preferences_logon.PutString("Password", _password);
+					editor_preferences_logon.PutString("_Key", _key);
 					editor_preferences_logon.PutString("special_functions_pwd", _special_functions_pwd);
 					editor_preferences_logon.PutString("URL", _ip);		
 					editor_preferences_logon.PutString("print_enable", _print_enable);

@@ -40,10 +40,10 @@ namespace Ixtetra
                 //Web Service Result
                 string Result = "";
 
+                progressDialog = ProgressDialog.Show(this, "Espere Por Favor...", "Procesando...", true);
                 Task.Run(() =>
                 {
                     //Running Operation
-                    progressDialog = ProgressDialog.Show(this, "Espere Por Favor...", "Procesando...", true);
                     Result = CS.GetFile(SimOperator, DeviceID, Server);
                     progressDialog.Dismiss();
                     RunOnUiThread(() =>

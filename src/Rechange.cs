@@ -232,9 +232,9 @@ namespace Ixtetra
 			_Phone.RequestFocus();
 			_Phone.SetSelection(Prefix.Length);
 
-			// The logo file is named prod plus the skuid, e.g. prod12.jpg; if the file is absent
-			// the decoded bitmap is null.
-			Bitmap bitmap = BitmapFactory.DecodeFile(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "prod" + Carrier + ".jpg"));
+			// The logo file is named prod plus the skuid, e.g. prod12.jpg, in the folder FTP_Client saves
+			// it to; if the file is absent the decoded bitmap is null.
+			Bitmap bitmap = BitmapFactory.DecodeFile(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyPictures), "prod" + Carrier + ".jpg"));
 			img.SetImageBitmap(bitmap);
 		}
 
@@ -358,8 +358,8 @@ namespace Ixtetra
 
 		private string DateTimeSQLite(DateTime datetime)
 		{
-			// No zero padding: 5 Mar 2024 09:07:03.045 becomes 2024-3-5 9:7:3.45.
-			string dateTimeFormat = string.Format("{0}-{1}-{2} {3}:{4}:{5}.{6}",
+			// Fixed widths, so stored dates sort as text: 5 Mar 2024 09:07:03.045 becomes 2024-03-05 09:07:03.045.
+			string dateTimeFormat = string.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}.{6:000}",
 				datetime.Year,
 				datetime.Month,
 				datetime.Day,

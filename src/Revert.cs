@@ -78,7 +78,7 @@ namespace Ixtetra
 
         private string DateTimeSQLite(DateTime datetime)
         {
-            string dateTimeSQLite = String.Format("{0}-{1}-{2} {3}:{4}:{5}.{6}", datetime.Year, datetime.Month, datetime.Day, datetime.Hour, datetime.Minute, datetime.Second, datetime.Millisecond);
+            string dateTimeSQLite = String.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}.{6:000}", datetime.Year, datetime.Month, datetime.Day, datetime.Hour, datetime.Minute, datetime.Second, datetime.Millisecond);
 
             return dateTimeSQLite;
         }
@@ -174,6 +174,10 @@ namespace Ixtetra
 
                     if (m.d.RevertResult.resultCode == 20)
                     {
+                        string dbPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "db_sqlnet.db");
+                        SQL S_ = new SQL();
+                        S_.MarkReversetTransaction(dbPath, Convert.ToInt32(ID));
+
                         if (print_enable == "1")
                         {
                             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
@@ -212,10 +216,6 @@ namespace Ixtetra
                                     Pt.Send(_p_name, stringToprint);
 
                                     progressDialog_Cancel.Dismiss();
-                                    string dbPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "db_sqlnet.db");
-                                    int _ID = Convert.ToInt32(ID);
-                                    SQL S_ = new SQL();
-                                    S_.MarkReversetTransaction(dbPath, _ID);
 
                                     var intent = new Intent(this, typeof(Revert));
                                     StartActivity(intent);
