@@ -111,10 +111,6 @@ object Topup(JsonObject q)
 object Revert(JsonObject q)
 {
     string error = CheckOriginal(q, out Op sale);
-    if (error == null && data.offers.Any(o => o.skuid == sale.Skuid && o.reversionallowed == 0))
-    {
-        error = "42 Reverso no permitido";
-    }
     if (error != null)
     {
         return Result(error, "");
