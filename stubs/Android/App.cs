@@ -136,8 +136,7 @@ namespace Android.App
     public class ActionBar
     {
         public string Title { get; set; }
-        public bool HomeAsUp;
-        public void SetDisplayHomeAsUpEnabled(bool value) { HomeAsUp = value; }
+        public void SetDisplayHomeAsUpEnabled(bool value) { }
         public void SetHomeButtonEnabled(bool value) { }
         public void SetDisplayShowTitleEnabled(bool value) { }
     }
@@ -198,8 +197,6 @@ namespace Android.App
         public readonly List<KeyValuePair<string, EventHandler<DialogClickEventArgs>>> Buttons = new List<KeyValuePair<string, EventHandler<DialogClickEventArgs>>>();
 
         public Dialog(Context context) { Host.CheckLooper(); }
-
-        public bool IsShowing { get { lock (Host.Dialogs) return Host.Dialogs.Contains(this); } }
 
         public virtual void Show()
         {
