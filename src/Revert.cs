@@ -129,9 +129,9 @@ namespace Ixtetra
                 string print_enable = Settings.GetString("print_enable", "");
                 string _print_name = Settings.GetString("print_name", "");
 
-                string localRef = DateTimeNow.ToString("Mddhhmmss");
+                string localRef = DateTimeNow.ToString("MddHHmmss");
                 string date = DateTimeNow.ToString("ddMMyyyy");
-                string date1 = DateTimeNow.ToString("hhmmss");
+                string date1 = DateTimeNow.ToString("HHmmss");
                 string _hash = HM.Request(UserName, localRef, Password, Key);
                 string _MSISDNDestination = Phone;
                 string _operatorId = Carrier;
@@ -188,32 +188,42 @@ namespace Ixtetra
                                 progressDialog_Cancel = ProgressDialog.Show(this, "Espere Por Favor...", "Imprimiendo...", true);
                                 var task = Task.Run(() =>
                                 {
-                                    Print Pt = new Print();
-                                    string _p_name = _print_name;
-                                    string _p_date = DateTimeNow.ToString("yyyy-MM-dd");
+                                    try
+                                    {
+                                        Print Pt = new Print();
+                                        string _p_name = _print_name;
+                                        string _p_date = DateTimeNow.ToString("yyyy-MM-dd");
 
-                                    S_Print PGetTicket = new S_Print();
-                                    PGetTicket.date = _p_date;
-                                    PGetTicket.localref = localRef;
-                                    PGetTicket.terminalid = _terminal;
+                                        S_Print PGetTicket = new S_Print();
+                                        PGetTicket.date = _p_date;
+                                        PGetTicket.localref = localRef;
+                                        PGetTicket.terminalid = _terminal;
 
-                                    string PostData1 = JsonConvert.SerializeObject(PGetTicket).ToString();
-                                    string stringtoprint = "pGetTicket";
+                                        string PostData1 = JsonConvert.SerializeObject(PGetTicket).ToString();
+                                        string stringtoprint = "pGetTicket";
 
-                                    string Ticket = WR.Send(stringtoprint, PostData1);
+                                        string Ticket = WR.Send(stringtoprint, PostData1);
 
-                                    S_Toprint ST = JsonConvert.DeserializeObject<S_Toprint>(Ticket);
-                                    string stringToprint = ST.d.ToString();
-                                    stringToprint = stringToprint.Replace(@"\n", "\n");
-                                    stringToprint = stringToprint.Replace(@"\B", "\x1B" + "E" + "\x01");
-                                    stringToprint = stringToprint.Replace(@"\b", "\x1B" + "E" + "\x00");
-                                    stringToprint = stringToprint.Replace(@"\C", string.Empty);
-                                    stringToprint = stringToprint.Replace(@"\c", string.Empty);
+                                        S_Toprint ST = JsonConvert.DeserializeObject<S_Toprint>(Ticket);
+                                        string stringToprint = ST.d.ToString();
+                                        stringToprint = stringToprint.Replace(@"\n", "\n");
+                                        stringToprint = stringToprint.Replace(@"\B", "\x1B" + "E" + "\x01");
+                                        stringToprint = stringToprint.Replace(@"\b", "\x1B" + "E" + "\x00");
+                                        stringToprint = stringToprint.Replace(@"\C", string.Empty);
+                                        stringToprint = stringToprint.Replace(@"\c", string.Empty);
 
 
-                                    stringToprint += "\x1B" + "d" + "\x04";
+                                        stringToprint += "\x1B" + "d" + "\x04";
 
-                                    Pt.Send(_p_name, stringToprint);
+                                        Pt.Send(_p_name, stringToprint);
+                                    }
+                                    catch
+                                    {
+                                        RunOnUiThread(() =>
+                                        {
+                                            Toast.MakeText(this, "Intente De Nuevo", ToastLength.Long).Show();
+                                        });
+                                    }
 
                                     progressDialog_Cancel.Dismiss();
 

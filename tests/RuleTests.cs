@@ -50,6 +50,14 @@ namespace Ixtetra.Tests
             phone.Sell("8095550014", "50");
             Assert.DoesNotContain(phone.Do("tap btnRevert", "item Listview_Reverse 0", "button Reversar", "button No"), l => l.StartsWith("ticket"));
             Assert.Empty(phone.Rows(Resource.Id.Listview_Reverse));
+            phone.Do("tap Revert_Back");
+            phone.Sell("8095550015", "50");
+            phone.Do("tap btnRevert", "item Listview_Reverse 0", "button Reversar");
+            Application.Context.GetSharedPreferences("UserInfo", 0).Edit().PutString("URL", "https://127.0.0.2").Apply();
+            var lines = phone.Do("button SI");
+            Assert.Contains("toast: Intente De Nuevo", lines);
+            Assert.Contains("activity: Revert", lines);
+            Assert.Empty(phone.Rows(Resource.Id.Listview_Reverse));
         }
 
         [Fact]
