@@ -129,9 +129,11 @@ namespace Ixtetra{
                     string _FTP_PASS = Result_file._ftp_pass;
                     string _FTP_SERVER = "ftp://" + Result_file._ftp_url + Result_file._ftp_images_dir;
                     string _reference_menu = Result_file._username;
-					GM.Request(_reference_menu, _server, _FTP_USER, _FTP_PASS, _FTP_SERVER, Result_file._filter_frametype);
-
-					Finish = "Archivo Configurado";
+					if (GM.Request(_reference_menu, _server, _FTP_USER, _FTP_PASS, _FTP_SERVER, Result_file._filter_frametype)) {
+						Finish = "Archivo Configurado";
+					} else {
+						Finish = "Conexion Fallida (103)";
+					}
 				} else if (Result_file._key == "ConnectFailure") {
 					Finish = "Conexion Fallida (103)";
 				} else if (Result_file._key == "Timeout") {

@@ -69,7 +69,6 @@ namespace Ixtetra{
 				ISharedPreferences preferences_logon = Android.App.Application.Context.GetSharedPreferences("UserInfo", FileCreationMode.Private);
 
 				ISharedPreferencesEditor editor_preferences_logon = preferences_logon.Edit ();
-				editor_preferences_logon.Clear();
 				editor_preferences_logon.PutString("URL", "https://server.example");
 				editor_preferences_logon.Apply();
 				Result =  Send_Request.Send ("pGetOffer", s);
@@ -134,11 +133,12 @@ namespace Ixtetra{
 							_FTP.DownloadFile(UID,PWD,fileToDownload,localPath);
 						}
 					}
+					return true;
 				}
 
 			}
 
-			return true;
+			return false;
 		}
 
 	}

@@ -18,6 +18,7 @@ namespace Ixtetra.Tests
             var stranger = new Phone("000000000000000");
             Assert.Contains("toast: Conexion Fallida (103)", stranger.Configure("https://127.0.0.2"));
             Assert.Contains("toast: No Hay Archivo Disponible", stranger.Configure());
+            Assert.Contains("toast: Conexion Fallida (103)", new Phone("356938035643805").Configure());
             var phone = new Phone();
             phone.Configure();
             Assert.Contains("toast: Existe Una Configuracion Cargada", phone.Configure());
