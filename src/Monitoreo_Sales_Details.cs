@@ -305,6 +305,7 @@ namespace Ixtetra
         public struct S_GetDetailedTransactionList
         {
             public string datei;
+            public string datef;
             public string terminalid;
             public string initialrow;
             public string finalrow;
@@ -363,7 +364,7 @@ namespace Ixtetra
             _print_name = Login.GetString("print_name", "");
             string datei =_From;
             //Inicilizar Variables para que no se repita el List
-            R_List.Clear();
+            List<cls_Sales_Details> New_List = new List<cls_Sales_Details>();
 
             //Request
             string _terminalid = _terminal;
@@ -372,7 +373,7 @@ namespace Ixtetra
             string _initialrow = "0";
             string _finalrow = "20";
             //1-Preparar Data
-            var request = JsonConvert.SerializeObject(new S_GetDetailedTransactionList() { datei = datei, terminalid = _terminalid, initialrow = _initialrow, finalrow = _finalrow }).ToString();
+            var request = JsonConvert.SerializeObject(new S_GetDetailedTransactionList() { datei = datei, datef = _To, terminalid = _terminalid, initialrow = _initialrow, finalrow = _finalrow }).ToString();
             //Funtion Name
             string functionName = "pGetDetailedTransactionList";
             //Llamada 
@@ -381,7 +382,7 @@ namespace Ixtetra
 
             //Default Controller
 
-            if (response != null || response != "" || response != "Timeout")
+            if (response != null && response != "" && response != "Timeout")
             {
                 try
                 {
@@ -399,14 +400,18 @@ namespace Ixtetra
                              // Turns the numeric sku id into a service name, giving "N/D" for ids
                              // not in the table.
                              var data1 = ServiceNameTraslate.Request(data.d.Items[i].skuid.ToString());
-                            R_List.Add(new cls_Sales_Details(data1, data.d.Items[i].destinationtarget, data.d.Items[i].amount.ToString(), "0", data.d.Items[i].terminaldate.ToString(),data.d.Items[i].localref.ToString()));
+                            New_List.Add(new cls_Sales_Details(data1, data.d.Items[i].destinationtarget, data.d.Items[i].amount.ToString(), "0", data.d.Items[i].terminaldate.ToString(),data.d.Items[i].localref.ToString()));
                         }
                     }
                     //LISTVIEW
                     var lwreverse = FindViewById<ListView>(Resource.Id.List_view_Sales_Details);
-                    // The adapter wraps R_List itself, so later changes to R_List reach the
-                    // adapter.
-                    RunOnUiThread(() => lwreverse.Adapter = new Adapter_Sales_Details(this, R_List));
+                    // The new list replaces R_List on the UI thread, so the shown list and printing
+                    // never read a list that is being filled.
+                    RunOnUiThread(() =>
+                    {
+                        R_List = New_List;
+                        lwreverse.Adapter = new Adapter_Sales_Details(this, R_List);
+                    });
                     //Close Drawer
                     RunOnUiThread(() => mDrawerLayout.CloseDrawer(mLeftDrawer));
 

@@ -209,7 +209,7 @@ namespace Ixtetra
 			DateTime DateTimeNow = System.DateTime.Now;
 			string _terminalid = Settings.GetString("_terminal", "");
 			string _datei = Date;
-			R_List.Clear();
+			List<cls_Sale_Resum> New_List = new List<cls_Sale_Resum>();
 
 			S_GetGroupedTransactionList GetGroupedTransactionList = new S_GetGroupedTransactionList();
 
@@ -222,27 +222,30 @@ namespace Ixtetra
 
 			string Response = WR.Send(strmetodo, PostData);
 
-			if (Response != null | Response != "" | Response != "Timeout") {
+			if (Response != null && Response != "" && Response != "Timeout") {
 				try {
 				RootObject m = JsonConvert.DeserializeObject<RootObject> (Response);
 
 				int Length = m.d.ItemCount;
 					if (Length > 0) {
 					double prize = 0;
+					int count = 0;
 					for (int i = 0; i < Length; i++) {
 						string carrier = SNT.Request (	m.d.Items [i].skuid.ToString ());
 
 						prize = prize + Convert.ToDouble(m.d.Items[i].txsum.ToString());
-						R_List.Add (new cls_Sale_Resum (carrier, m.d.Items [i].txsum.ToString (), m.d.Items [i].txnum.ToString (),"10"));
+						count = count + m.d.Items[i].txnum;
+						New_List.Add (new cls_Sale_Resum (carrier, m.d.Items [i].txsum.ToString (), m.d.Items [i].txnum.ToString (),"10"));
 					}
-					R_List.Add (new cls_Sale_Resum ("TOTAL:", prize.ToString(), prize.ToString(),"20"));
+					New_List.Add (new cls_Sale_Resum ("TOTAL:", prize.ToString(), count.ToString(),"20"));
 					}
 
 				ListView lwreverse = FindViewById<ListView>(Resource.Id.listviewResum);
 
-				RunOnUiThread(() =>
-					lwreverse.Adapter = new Adapter_Sales_Resum(this, R_List)
-				);
+				RunOnUiThread(() => {
+					R_List = New_List;
+					lwreverse.Adapter = new Adapter_Sales_Resum(this, R_List);
+				});
 
 				RunOnUiThread(() =>
 					mDrawerLayout.CloseDrawer (mLeftDrawer)

@@ -206,8 +206,7 @@ namespace Ixtetra
 						NoFiscalBilling += "\x001B" + "E" + "\x0001" + "--------------------------------" + "\x001B" + "E" + "\x0000";
 						NoFiscalBilling += "\n";
 
-						// R_List is filled on a worker thread by View_Report; printing while a
-						// refresh runs can read a list that is being cleared or added to.
+						// View_Report replaces R_List on the UI thread once its new list is full.
 						int Count = R_List.Count();
 
 						// The last entry is the TOTAL row, so it prints with an empty skuid after
@@ -313,7 +312,7 @@ namespace Ixtetra
 			_print_enable = userDetails.GetString ("print_enable", "");
 			_print_name = userDetails.GetString ("print_name", "");
 
-			R_List.Clear();
+			List<cls_Shopping> New_List = new List<cls_Shopping>();
 
 			S_GetGroupedTransactionList2 list = new S_GetGroupedTransactionList2 ();
 
@@ -328,8 +327,7 @@ namespace Ixtetra
 			Web_Request hh = new Web_Request ();
 			string ResultQ = hh.Send ("pGetSummary", RequestInString);	
 
-			// On an empty, null or "Timeout" reply nothing is shown, but R_List has already been
-			// cleared.
+			// On an empty, null or "Timeout" reply nothing is shown and R_List keeps the last list.
 			if (ResultQ != null && ResultQ != "" && ResultQ != "Timeout") {
 
 				try {
@@ -341,21 +339,26 @@ namespace Ixtetra
 					if (Count > 0) 
 					{
 						double suma = 0;
+						int count = 0;
 
 						for (int x = 0; x < Count; x++) 
 						{
 							string namesku = sn.Request ((tempList.d.Items [x].skuid).ToString ());
 							suma = suma + Convert.ToDouble (tempList.d.Items [x].txsum.ToString());
-							R_List.Add (new cls_Shopping (namesku, tempList.d.Items [x].txsum.ToString(), tempList.d.Items [x].txnum.ToString (), "10", (tempList.d.Items [x].skuid).ToString (), namesku));
+							count = count + tempList.d.Items [x].txnum;
+							New_List.Add (new cls_Shopping (namesku, tempList.d.Items [x].txsum.ToString(), tempList.d.Items [x].txnum.ToString (), "10", (tempList.d.Items [x].skuid).ToString (), namesku));
 						}
 
-						// Total row: the sum goes into both amount and count, and type "20" marks
-						// it apart from the "10" product rows.
-						R_List.Add (new cls_Shopping ("", suma.ToString (), suma.ToString (), "20", "", "TOTAL:"));
+						// Total row: the summed amount and count, and type "20" marks it apart from
+						// the "10" product rows.
+						New_List.Add (new cls_Shopping ("", suma.ToString (), count.ToString (), "20", "", "TOTAL:"));
 					}
 
 					ListView lwreverse = FindViewById<ListView> (Resource.Id.listView1);
-					RunOnUiThread(() => lwreverse.Adapter = new Adapter_Shopping(this, R_List));
+					RunOnUiThread(() => {
+						R_List = New_List;
+						lwreverse.Adapter = new Adapter_Shopping(this, R_List);
+					});
 
 					RunOnUiThread(() => mDrawerLayout.CloseDrawer(mLeftDrawer));
 

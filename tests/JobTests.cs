@@ -78,6 +78,8 @@ namespace Ixtetra.Tests
             phone.Do("tap btnReports", "tap btnSalesDetails");
             Assert.Equal(new[] { "Claro | 8095550006 | RD$100.00" }, phone.Rows(Resource.Id.List_view_Sales_Details));
             Assert.Contains(phone.Do("home", "item left_drawer 3"), l => l.StartsWith("ticket MPT-II:") && l.Contains("Claro 8095550006  $100"));
+            phone.Do("item left_drawer 0", "date " + System.DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), "item left_drawer 2");
+            Assert.Equal(new[] { "Claro | 8095550006 | RD$100.00" }, phone.Rows(Resource.Id.List_view_Sales_Details));
         }
 
         [Fact]
@@ -89,6 +91,7 @@ namespace Ixtetra.Tests
             phone.Sell("8295550007", "50", 1);
             phone.Do("tap btnReports", "tap btnSalesResum");
             Assert.Equal(new[] { "Orange | RD$50.00", "Claro | RD$100.00", "TOTAL: | RD$150.00" }, phone.Rows(Resource.Id.listviewResum));
+            Assert.Equal("2", ((Adapter_Sales_Resum)Host.Front.FindViewById<ListView>(Resource.Id.listviewResum).Adapter)[2].Commission);
         }
 
         [Fact]
@@ -99,6 +102,7 @@ namespace Ixtetra.Tests
             phone.Sell("8095550008", "200");
             phone.Do("tap btnReports", "tap btnShoppingMade");
             Assert.Equal(new[] { "Claro | RD$200.00", "TOTAL: | RD$200.00" }, phone.Rows(Resource.Id.listView1));
+            Assert.Equal("1", ((Adapter_Shopping)Host.Front.FindViewById<ListView>(Resource.Id.listView1).Adapter)[1].Date);
             Assert.Contains(phone.Do("item left_drawer 3"), l => l.StartsWith("ticket MPT-II:") && l.Contains("2005 Claro  $200"));
         }
 

@@ -198,12 +198,13 @@ object GetTicket(JsonObject b)
     return t + @"\C" + "Gracias por su compra" + @"\c\n";
 }
 
-// Rows initialrow..finalrow, both inclusive and 0-based, of the terminal's non-reverted sales that
-// day in the order they were made.
+// Rows initialrow..finalrow, both inclusive and 0-based, of the terminal's non-reverted sales from
+// the day datei to the day datef (datei's day when datef is absent) in the order they were made.
 object Detailed(JsonObject b)
 {
     int first = ToInt(Str(b, "initialrow")), last = ToInt(Str(b, "finalrow"));
-    List<object> items = Sales(b, When(Str(b, "datei")), When(Str(b, "datei")).AddDays(1))
+    string to = b.ContainsKey("datef") ? Str(b, "datef") : Str(b, "datei");
+    List<object> items = Sales(b, When(Str(b, "datei")), When(to).AddDays(1))
         .Select((s, row) => (s, row)).Where(x => x.row >= first && x.row <= last)
         .Select(x => (object)new
         {
