@@ -598,10 +598,9 @@ namespace Ixtetra
             var connection = new SQLiteConnection(path, true);
             try
             {
-                // Update runs only after Insert reports added rows; a key clash throws and its
-                // message is returned.
-                if (connection.Insert(data) != 0)
-                    connection.Update(data);
+                // Updates the terminal's row, and inserts it when there is none yet.
+                if (connection.Update(data) == 0)
+                    connection.Insert(data);
                 connection.Dispose();
                 return "Single data file inserted or updated";
             }
@@ -618,8 +617,8 @@ namespace Ixtetra
             var connection = new SQLiteConnection(path, true);
             try
             {
-                if (connection.Insert(data) != 0)
-                    connection.Update(data);
+                if (connection.Update(data) == 0)
+                    connection.Insert(data);
                 connection.Dispose();
                 return "Single data file inserted or updated";
             }
