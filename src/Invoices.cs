@@ -23,7 +23,7 @@ namespace Ixtetra
 			web_view = FindViewById<WebView>(Resource.Id.wv_Invoices);
 			web_view.Settings.JavaScriptEnabled = true; 
 
-			web_view.LoadUrl("http://www.ixtetra.example");
+			web_view.LoadUrl("https://www.ixtetra.example");
 			web_view.SetWebViewClient(new HelloWebViewClient());        
 		}
 		public override bool OnKeyDown(Keycode keyCode, KeyEvent e) {

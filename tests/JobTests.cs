@@ -110,8 +110,8 @@ namespace Ixtetra.Tests
         public void InvoicesLoadsItsSiteAndBackGoesBackInHistory()
         {
             var phone = new Phone();
-            phone.Do("tap btnInvoices", "type wv_Invoices http://www.ixtetra.example/facturas", "back");
-            Assert.Equal("http://www.ixtetra.example", Host.Front.FindViewById<WebView>(Resource.Id.wv_Invoices).Url);
+            phone.Do("tap btnInvoices", "type wv_Invoices https://www.ixtetra.example/facturas", "back");
+            Assert.Equal("https://www.ixtetra.example", Host.Front.FindViewById<WebView>(Resource.Id.wv_Invoices).Url);
             Assert.Contains("activity finished: Invoices, back to Main_Menu", phone.Do("back"));
         }
 
