@@ -23,8 +23,9 @@ namespace Ixtetra{
 				request.Credentials = new NetworkCredential(userName, password); 
 				request.Method = WebRequestMethods.Ftp.DownloadFile;             
 
-				Stream reader = request.GetResponse().GetResponseStream();            
-				FileStream fileStream = new FileStream(_pathDownload, FileMode.Create);             
+				using WebResponse response = request.GetResponse();
+				using Stream reader = response.GetResponseStream();            
+				using FileStream fileStream = new FileStream(_pathDownload, FileMode.Create);             
 
 				while (true)             
 				{               
