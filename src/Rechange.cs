@@ -123,12 +123,12 @@ namespace Ixtetra
 			ISharedPreferences userDetails = Application.Context.GetSharedPreferences ("UserInfo",  FileCreationMode.Private);
 
 			List<string> items = new List<string>();
-			SQL ss = new SQL();
+			SQL sql = new SQL();
 			string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "db_sqlnet.db");
 
 			// Spinner positions follow the order GetMenu returns, and Logo walks the same query by
 			// position, so both must return the same order.
-			foreach(MenuInfo mi in ss.GetMenu(path))
+			foreach(MenuInfo mi in sql.GetMenu(path))
 			{
 				items.Add (mi.operatorName);
 			}
@@ -156,8 +156,8 @@ namespace Ixtetra
 				// The amount is read from the ddlCarrier field; the phone is read from txtPhone.
 				EditText _amount = FindViewById<EditText>(Resource.Id.ddlCarrier);
 
-				string _T_Phone = _Phone.Text.ToString();
-				string _T_amount = _amount.Text.ToString();
+				string _T_Phone = _Phone.Text;
+				string _T_amount = _amount.Text;
 
 				ServiceNameTraslate sn = new ServiceNameTraslate();
 				// Carrier is set only when a spinner item is selected; until then it is null.
@@ -204,10 +204,10 @@ namespace Ixtetra
 			int pos = System.Int32.Parse(Carrier_Select);
 
 			string Prefix = "";
-			SQL ss = new SQL();
+			SQL sql = new SQL();
 			string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "db_sqlnet.db");
 
-			IEnumerable<MenuInfo> SQLquery = ss.GetMenu(path);
+			IEnumerable<MenuInfo> SQLquery = sql.GetMenu(path);
 
 			int Count = 0;
 
@@ -217,8 +217,8 @@ namespace Ixtetra
 				// Prefix stays empty.
 				if(Count == pos)
 				{
-					Carrier = (mi.skuid).ToString();
-					Prefix = (mi.prefix).ToString();
+					Carrier = mi.skuid.ToString();
+					Prefix = mi.prefix;
 				}
 
 				Count++;
@@ -238,12 +238,12 @@ namespace Ixtetra
 			img.SetImageBitmap(bitmap);
 		}
 
-		void MSS(string Menssaje)
+		void ShowMessage(string message)
 		{
 			View layout = LayoutInflater.Inflate(Resource.Layout.pos_toast, null);
 			ImageView image = layout.FindViewById<ImageView>(Resource.Id.image);
 			TextView text = layout.FindViewById<TextView>(Resource.Id.text);
-			text.Text = Menssaje;
+			text.Text = message;
 
 			Toast toast = new Toast(this);
 			toast.Duration = ToastLength.Long;
@@ -251,27 +251,27 @@ namespace Ixtetra
 			toast.Show();
 		}
 
-		private void cg()
+		private void HideProgress()
 		{
 			progressDialog.Hide();
 		}
 
-		private void ch()
+		private void ShowFieldsEmpty()
 		{
 			Toast.MakeText(this, "Uno o mas campos estan vacios", ToastLength.Long).Show();		
 		}
 
-		private void ci()
+		private void ShowTopUpSent()
 		{
 			Toast.MakeText(this, "Recarga enviada satisfactoriamente", ToastLength.Long).Show();	
 		}
 
-		private void cj()
+		private void ShowTopUpNotSent()
 		{
 			Toast.MakeText(this, "Recarga No Enviada", ToastLength.Long).Show();		
 		}
 
-		private void ck()
+		private void ShowTryAgain()
 		{
 			Toast.MakeText(this, "Intent De Nuevo", ToastLength.Long).Show();
 		}
@@ -281,16 +281,16 @@ namespace Ixtetra
 		{
 			EditText _Phone = FindViewById<EditText>(Resource.Id.txtPhone);
 			EditText _amount = FindViewById<EditText>(Resource.Id.ddlCarrier);
-			string _T_Phone = _Phone.Text.ToString();
-			string _T_amount = _amount.Text.ToString();
+			string _T_Phone = _Phone.Text;
+			string _T_amount = _amount.Text;
 
 			if (_T_Phone == "" || _T_amount == "" || Carrier == null) {
-				RunOnUiThread(() => ch());
+				RunOnUiThread(() => ShowFieldsEmpty());
 				return;
 			}
 
 			ISharedPreferences Settings = Application.Context.GetSharedPreferences("UserInfo", FileCreationMode.Private);
-			GetMD5 HM = new GetMD5();
+			GetMD5 md5 = new GetMD5();
 			DateTime DateTimeNow = System.DateTime.Now;
 			string UserName = Settings.GetString("UserName", "");
 			string Password = Settings.GetString("Password", "");
@@ -305,7 +305,7 @@ namespace Ixtetra
 					user = UserName,
 					password = Password,
 					terminal = _terminal,
-					hash = HM.Request(UserName, localRef, Password, Key),
+					hash = md5.Request(UserName, localRef, Password, Key),
 					localRef = localRef,
 					date = date,
 					time = DateTimeNow.ToString("HHmmss"),
@@ -317,19 +317,19 @@ namespace Ixtetra
 			};
 
 			Web_Request WR = new Web_Request();
-			string Response = WR.Send("pTopup", JsonConvert.SerializeObject(pTopup).ToString());
+			string Response = WR.Send("pTopup", JsonConvert.SerializeObject(pTopup));
 
 			if (Response == "Timeout") {
-				RunOnUiThread(() => ck());
+				RunOnUiThread(() => ShowTryAgain());
 			} else if (Response == "" || Response == "ConnectFailure") {
-				RunOnUiThread(() => cj());
+				RunOnUiThread(() => ShowTopUpNotSent());
 			} else {
 				R_TopUp m = JsonConvert.DeserializeObject<R_TopUp>(Response);
 				if (m.d.TopupResult.resultCode == 20) {
-					SQL ss = new SQL();
+					SQL sql = new SQL();
 					string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "db_sqlnet.db");
-					ss.insertTransaction(_T_Phone, Carrier, _T_amount, localRef, date, DateTimeSQLite(DateTimeNow), path);
-					RunOnUiThread(() => ci());
+					sql.insertTransaction(_T_Phone, Carrier, _T_amount, localRef, date, DateTimeSQLite(DateTimeNow), path);
+					RunOnUiThread(() => ShowTopUpSent());
 
 					if (Settings.GetString("print_enable", "") == "1") {
 						S_Print PGetTicket = new S_Print {
@@ -337,7 +337,7 @@ namespace Ixtetra
 							localref = localRef,
 							terminalid = _terminal
 						};
-						string Ticket = WR.Send("pGetTicket", JsonConvert.SerializeObject(PGetTicket).ToString());
+						string Ticket = WR.Send("pGetTicket", JsonConvert.SerializeObject(PGetTicket));
 
 						string stringToprint = JsonConvert.DeserializeObject<S_Toprint>(Ticket).d;
 						stringToprint = stringToprint.Replace(@"\n", "\n");
@@ -351,7 +351,7 @@ namespace Ixtetra
 						Pt.Send(Settings.GetString("print_name", ""), stringToprint);
 					}
 				} else {
-					RunOnUiThread(() => MSS(m.d.TopupResult.resultMessage));
+					RunOnUiThread(() => ShowMessage(m.d.TopupResult.resultMessage));
 				}
 			}
 		}
