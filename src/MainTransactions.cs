@@ -151,11 +151,11 @@ namespace Ixtetra
             }
             #region Amount
             //Monto
-            System.Globalization.CultureInfo us = new System.Globalization.CultureInfo("es-DO");
+            System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo("es-DO");
             // Amount text is parsed with the device's current culture, then formatted as currency
             // in the es-DO culture; text that does not parse throws here.
             double double_amount_view = System.Convert.ToDouble(item.Amount);
-            string string_amount_view = string.Format(us, "{0:c}", double_amount_view);
+            string string_amount_view = string.Format(ci, "{0:c}", double_amount_view);
             #endregion
 
             view.FindViewById<TextView>(Resource.Id.txtShoppingService).Text = item.Name;            
@@ -312,10 +312,10 @@ namespace Ixtetra
     {
         string Result = "0";
         //Variables
-        const string UuidUniverseProfile = "00001101-0000-1000-8000-00805f9b34fb";
+        const string UuidSerialPortProfile = "00001101-0000-1000-8000-00805f9b34fb";
         BluetoothSocket mSocket;
         System.IO.Stream mStream;
-        BluetoothAdapter bth;
+        BluetoothAdapter mBluetoothAdapter;
         BluetoothDevice mDevice;
         Java.IO.OutputStream mOutputStream;
         Java.IO.InputStream mInputStream;
@@ -338,18 +338,18 @@ namespace Ixtetra
         /// </summary>
         public void Send(string PrintName, string data)
         {
-            Pri(PrintName, System.Text.Encoding.Latin1.GetBytes(data));
+            PrintBytes(PrintName, System.Text.Encoding.Latin1.GetBytes(data));
         }
         private UUID getUUIDfromString()
         {
-            return UUID.FromString(UuidUniverseProfile);
+            return UUID.FromString(UuidSerialPortProfile);
         }
 
         /// <summary>
         /// Prints only when Bluetooth is on and a paired device with the given name connects;
         /// otherwise it returns without sending anything.
         /// </summary>
-        public async Task Pri(string PrintName, byte[] data)
+        public async Task PrintBytes(string PrintName, byte[] data)
         {
             if (findBT() == 1)
             {                
@@ -371,12 +371,12 @@ namespace Ixtetra
             int successfulOpen = 0;
             try
             {
-                bth = BluetoothAdapter.DefaultAdapter;
-                if (bth == null)
+                mBluetoothAdapter = BluetoothAdapter.DefaultAdapter;
+                if (mBluetoothAdapter == null)
                 {
                     successfulOpen = 0;
                 }
-                else if (!bth.IsEnabled)
+                else if (!mBluetoothAdapter.IsEnabled)
                 {
                     successfulOpen = 0;
                 }
@@ -399,13 +399,13 @@ namespace Ixtetra
         {
             // Compares the trimmed paired name exactly, including case, against PrinterName.
             int successfulOpen= 0;
-            bth = BluetoothAdapter.DefaultAdapter;
-            var bondedDevices = bth.BondedDevices;
+            mBluetoothAdapter = BluetoothAdapter.DefaultAdapter;
+            var bondedDevices = mBluetoothAdapter.BondedDevices;
             // Every paired device with a matching name is tried, so the socket kept is the one
             // from the last match.
             foreach (var device in bondedDevices)
             {
-                if (device.Name.ToString().Trim() == PrinterName)
+                if (device.Name.Trim() == PrinterName)
                 {
 
                     mSocket = device.CreateRfcommSocketToServiceRecord(getUUIDfromString());
@@ -505,10 +505,10 @@ namespace Ixtetra
         {
             // Example: user "u", localref "7", password "p", key "k" gives the input "u7p7k".
             string str = _user + _localref + _password + _localref+ _Key;
-            System.Security.Cryptography.MD5CryptoServiceProvider x = new System.Security.Cryptography.MD5CryptoServiceProvider();
+            System.Security.Cryptography.MD5CryptoServiceProvider md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
             // ASCII encoding turns any non-ASCII character into '?' before hashing.
             byte[] bs = System.Text.Encoding.ASCII.GetBytes(str);
-            bs = x.ComputeHash(bs);
+            bs = md5.ComputeHash(bs);
             System.Text.StringBuilder s = new System.Text.StringBuilder();
             foreach (byte b in bs)
             { s.Append(b.ToString("x2")); }
@@ -669,7 +669,7 @@ namespace Ixtetra
         }
 
         //select * from username
-        public IEnumerable<UserInfo> GetItemsNotDone(string path,string Password)
+        public IEnumerable<UserInfo> GetUsersByScreensaverPassword(string path,string Password)
         {
             var connection = new SQLiteConnection(path, true);
             try
@@ -725,7 +725,7 @@ namespace Ixtetra
         }
 
         //from SQLite
-        public IEnumerable<Transaction> GetReverOption(string path, string Date_from,string Date_to)
+        public IEnumerable<Transaction> GetReverseOption(string path, string Date_from,string Date_to)
         {
             var connection = new SQLiteConnection(path, true);
             try
@@ -764,14 +764,14 @@ namespace Ixtetra
         }
 
         //Delete sales Transaction (Mark for reverse)
-        public void MarkReversetTransaction(string path, int originalOpReference)
+        public void MarkReversedTransaction(string path, int originalOpReference)
         {
             var connection = new SQLiteConnection(path, true);
             try
             {
                 // Marks every row whose reference equals the given number as reversed.
-                var Reverse = "UPDATE [Transaction] Set reversed= 1 where originalOpReference='" + originalOpReference + "'";
-                connection.ExecuteScalar<int>(Reverse);
+                var statement = "UPDATE [Transaction] Set reversed= 1 where originalOpReference='" + originalOpReference + "'";
+                connection.ExecuteScalar<int>(statement);
                 connection.Dispose();
             }
             catch (SQLiteException error)
@@ -788,8 +788,8 @@ namespace Ixtetra
             try
             {
                 // Same text comparison as DeleteOldTransaction, without reading rows back.
-                var Reverse = "DELETE FROM [Transaction] WHERE date<= ?";
-                connection.ExecuteScalar<int>(Reverse, Date);
+                var statement = "DELETE FROM [Transaction] WHERE date<= ?";
+                connection.ExecuteScalar<int>(statement, Date);
                 connection.Dispose();
             }
             catch (SQLiteException e)

@@ -62,7 +62,7 @@ namespace Ixtetra
             DateTime before30M = DateTimeNow.Add(new System.TimeSpan(-1, 0, 0));
             string before30MString = DateTimeSQLite(before30M);
             string DateTimeNowString = DateTimeSQLite(DateTimeNow);
-            IEnumerable<Transaction> registered = R.GetReverOption(dbPath, before30MString, DateTimeNowString);
+            IEnumerable<Transaction> registered = R.GetReverseOption(dbPath, before30MString, DateTimeNowString);
             foreach (var item in registered)
             {
                 R_List.Add(new cls_Reverse(item.originalOpReference, item.amount, item.operatorId, item.MSISDN, item.originalOpDate));
@@ -176,7 +176,7 @@ namespace Ixtetra
                     {
                         string dbPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "db_sqlnet.db");
                         SQL S_ = new SQL();
-                        S_.MarkReversetTransaction(dbPath, Convert.ToInt32(ID));
+                        S_.MarkReversedTransaction(dbPath, Convert.ToInt32(ID));
 
                         if (print_enable == "1")
                         {

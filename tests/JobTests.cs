@@ -52,7 +52,7 @@ namespace Ixtetra.Tests
             var lines = phone.Sell("8095550004", "100");
             Assert.Contains("toast: Recarga enviada satisfactoriamente", lines);
             Assert.Contains(lines, l => l.StartsWith("ticket MPT-II:") && l.Contains("RECARGA") && l.Contains("8095550004"));
-            var sale = new SQL().GetReverOption(phone.Db, "0000-00-00", "9999-99-99").Single();
+            var sale = new SQL().GetReverseOption(phone.Db, "0000-00-00", "9999-99-99").Single();
             Assert.Equal(("8095550004", "2005", "100"), (sale.MSISDN, sale.operatorId, sale.amount));
         }
 
@@ -130,7 +130,7 @@ namespace Ixtetra.Tests
             var phone = new Phone();
             phone.Configure();
             phone.Sell("8095550011", "100");
-            var sale = new SQL().GetReverOption(phone.Db, "0000-00-00", "9999-99-99").Single();
+            var sale = new SQL().GetReverseOption(phone.Db, "0000-00-00", "9999-99-99").Single();
             Assert.Equal(20, new Verification().Send(sale.MSISDN, sale.originalOpReference, sale.originalOpDate));
             Assert.True(new ConnectionController(Host.Front).isConnectingToInternet());
             Host.Connected = false;

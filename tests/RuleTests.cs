@@ -40,7 +40,7 @@ namespace Ixtetra.Tests
             var phone = new Phone();
             phone.Configure();
             Assert.Contains("toast: Monto invalido", phone.Sell("8095550012", "0"));
-            Assert.Empty(new SQL().GetReverOption(phone.Db, "0000-00-00", "9999-99-99"));
+            Assert.Empty(new SQL().GetReverseOption(phone.Db, "0000-00-00", "9999-99-99"));
         }
 
         [Fact]
@@ -103,8 +103,8 @@ namespace Ixtetra.Tests
                 sql.insertTransaction("8095550013", "2005", "100", "1", "05032024", Format(new Rechange(), now.AddMinutes(-13)), db);
                 sql.insertTransaction("8095550013", "2005", "100", "2", "05032024", Format(new Rechange(), now.AddHours(-2)), db);
                 sql.insertTransaction("8095550013", "2005", "100", "3", "05032024", Format(new Rechange(), now.AddMinutes(-5)), db);
-                sql.MarkReversetTransaction(db, 3);
-                var kept = sql.GetReverOption(db, Format(new Revert(), now.AddHours(-1)), Format(new Revert(), now));
+                sql.MarkReversedTransaction(db, 3);
+                var kept = sql.GetReverseOption(db, Format(new Revert(), now.AddHours(-1)), Format(new Revert(), now));
                 Assert.Equal(new[] { "1" }, kept.Select(t => t.originalOpReference));
             }
         }
