@@ -138,9 +138,9 @@ namespace Ixtetra
 				view = context.LayoutInflater.Inflate(Resource.Layout.ListView_Sales_Resum, null);
 
 			CultureInfo ci = new CultureInfo("es-DO");
-			double commisiondouble = Convert.ToDouble (item.Amount);
+			double amountdouble = Convert.ToDouble (item.Amount);
 			double commissiondouble = Convert.ToDouble (item.Commission);
-			string Amount = String.Format (ci, "{0:c}", commisiondouble );
+			string Amount = String.Format (ci, "{0:c}", amountdouble );
 			String Monto = String.Format (ci, "{0:c}", commissiondouble);
 
 			view.FindViewById<TextView> (Resource.Id.lblcart_service).Text = item.Service;
@@ -148,9 +148,9 @@ namespace Ixtetra
 
 			if (item.Type == "20") {
 				TextView lblcart_service1 = view.FindViewById<TextView>(Resource.Id.lblcart_service);
-				TextView lblcart_commission1 = view.FindViewById<TextView>(Resource.Id.lblcart_Date);
+				TextView lblcart_Date1 = view.FindViewById<TextView>(Resource.Id.lblcart_Date);
 				lblcart_service1.SetTextColor(Android.Graphics.Color.Black);
-				lblcart_commission1.SetTextColor(Android.Graphics.Color.Black);
+				lblcart_Date1.SetTextColor(Android.Graphics.Color.Black);
 			}
 
 			return view;
@@ -242,8 +242,8 @@ namespace Ixtetra
 
 			CultureInfo ci = new CultureInfo("es-DO");
 			double commissiondouble = Convert.ToDouble (item.Commission);
-			double commisiondouble = Convert.ToDouble (item.Amount);
-			string Amount = String.Format (ci, "{0:c}", commisiondouble );
+			double amountdouble = Convert.ToDouble (item.Amount);
+			string Amount = String.Format (ci, "{0:c}", amountdouble );
 			String Monto = String.Format (ci, "{0:c}", commissiondouble);
 			view.FindViewById<TextView> (Resource.Id.lblcart_service).Text = item.Service;
 			view.FindViewById<TextView> (Resource.Id.lblcart_eusid).Text = item.Eusid;

@@ -47,7 +47,7 @@ namespace Ixtetra
         private ActionBarDrawerToggle mDrawerToggle;
         private string[] items;
         //Dialog
-        static readonly CultureInfo arSA = new CultureInfo("es-ES");
+        static readonly CultureInfo esES = new CultureInfo("es-ES");
         static readonly DateFormat dateFormat = new SimpleDateFormat("yyyy-MM-dd");
         static readonly Java.Util.Date date = new Java.Util.Date();
         /// <summary>
@@ -68,8 +68,8 @@ namespace Ixtetra
 
             _date = DateTime.Today;
             // Dates travel as yyyy-MM-dd text, e.g. 2 March 2024 becomes "2024-03-02".
-            From = _date.ToString("yyyy-MM-dd", arSA);
-            To = _date.ToString("yyyy-MM-dd", arSA);
+            From = _date.ToString("yyyy-MM-dd", esES);
+            To = _date.ToString("yyyy-MM-dd", esES);
 
             //Set Screen
             SetContentView(Resource.Layout.Main_Sales_Details);
@@ -258,7 +258,7 @@ namespace Ixtetra
         private void HandleDateSetFrom(object sender, DatePickerDialog.DateSetEventArgs e)
         {
             _date = e.Date;
-            From = _date.ToString("yyyy-MM-dd", arSA);
+            From = _date.ToString("yyyy-MM-dd", esES);
             items[0] = "Desde: " + From;
             mLeftAdapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItem1, items);
             mLeftDrawer.Adapter = mLeftAdapter;
@@ -268,7 +268,7 @@ namespace Ixtetra
         {
             // Same as the From handler, for the To date and the second drawer entry.
             _date = e.Date;
-            To = _date.ToString("yyyy-MM-dd", arSA);
+            To = _date.ToString("yyyy-MM-dd", esES);
             items[1] = "Hasta: " + To;
             mLeftAdapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItem1, items);
             mLeftDrawer.Adapter = mLeftAdapter;
@@ -362,18 +362,16 @@ namespace Ixtetra
             // query.
             _print_enable = Login.GetString("print_enable", "");
             _print_name = Login.GetString("print_name", "");
-            string datei =_From;
             //Inicilizar Variables para que no se repita el List
             List<cls_Sales_Details> New_List = new List<cls_Sales_Details>();
 
             //Request
-            string _terminalid = _terminal;
             // Asks the service for rows 0 to 20 only; further sales in the range are not
             // requested.
             string _initialrow = "0";
             string _finalrow = "20";
-            //1-Preparar Data
-            var request = JsonConvert.SerializeObject(new S_GetDetailedTransactionList() { datei = datei, datef = _To, terminalid = _terminalid, initialrow = _initialrow, finalrow = _finalrow }).ToString();
+            //Preparar Data
+            var request = JsonConvert.SerializeObject(new S_GetDetailedTransactionList() { datei = _From, datef = _To, terminalid = _terminal, initialrow = _initialrow, finalrow = _finalrow });
             //Funtion Name
             string functionName = "pGetDetailedTransactionList";
             //Llamada 
@@ -399,18 +397,18 @@ namespace Ixtetra
                         {
                              // Turns the numeric sku id into a service name, giving "N/D" for ids
                              // not in the table.
-                             var data1 = ServiceNameTraslate.Request(data.d.Items[i].skuid.ToString());
-                            New_List.Add(new cls_Sales_Details(data1, data.d.Items[i].destinationtarget, data.d.Items[i].amount.ToString(), "0", data.d.Items[i].terminaldate.ToString(),data.d.Items[i].localref.ToString()));
+                             var serviceName = ServiceNameTraslate.Request(data.d.Items[i].skuid.ToString());
+                            New_List.Add(new cls_Sales_Details(serviceName, data.d.Items[i].destinationtarget, data.d.Items[i].amount.ToString(), "0", data.d.Items[i].terminaldate,data.d.Items[i].localref.ToString()));
                         }
                     }
                     //LISTVIEW
-                    var lwreverse = FindViewById<ListView>(Resource.Id.List_view_Sales_Details);
+                    var lwdetails = FindViewById<ListView>(Resource.Id.List_view_Sales_Details);
                     // The new list replaces R_List on the UI thread, so the shown list and printing
                     // never read a list that is being filled.
                     RunOnUiThread(() =>
                     {
                         R_List = New_List;
-                        lwreverse.Adapter = new Adapter_Sales_Details(this, R_List);
+                        lwdetails.Adapter = new Adapter_Sales_Details(this, R_List);
                     });
                     //Close Drawer
                     RunOnUiThread(() => mDrawerLayout.CloseDrawer(mLeftDrawer));

@@ -59,7 +59,7 @@ namespace Ixtetra
 		ProgressDialog progressDialog;
 
 		// Supporting
-		private static CultureInfo arSA = new CultureInfo("es-ES");
+		private static CultureInfo esES = new CultureInfo("es-ES");
 		private static Java.Text.DateFormat dateFormat = new Java.Text.SimpleDateFormat("yyyy-MM-dd");
 		private static Java.Util.Date date = new Java.Util.Date();
 		private DateTime _date;
@@ -80,8 +80,8 @@ namespace Ixtetra
 
 			// Create your application here
 			_date = DateTime.Today;
-			Date = _date.ToString("yyyy-MM-dd", arSA);
-			To = _date.ToString("yyyy-MM-dd", arSA);
+			Date = _date.ToString("yyyy-MM-dd", esES);
+			To = _date.ToString("yyyy-MM-dd", esES);
 			SetContentView (Resource.Layout.R_Sales_Resum);
 
 			mDrawerLayout = FindViewById<DrawerLayout>(Resource.Id.drawerLayout);
@@ -175,7 +175,7 @@ namespace Ixtetra
 		private void HandleDateSetFrom(object sender, DatePickerDialog.DateSetEventArgs e)
 		{
 			_date = e.Date;
-			Date = _date.ToString("yyyy-MM-dd", arSA);
+			Date = _date.ToString("yyyy-MM-dd", esES);
 
 			items[0] = "Fecha: " + Date;
 			mLeftAdapter = new ArrayAdapter < String > (this, Android.Resource.Layout.SimpleListItem1, items);
@@ -185,7 +185,7 @@ namespace Ixtetra
 		private void HandleDateSetTo(object sender, DatePickerDialog.DateSetEventArgs e)
 		{
 			_date = e.Date;
-			To = _date.ToString("yyyy-MM-dd", arSA);
+			To = _date.ToString("yyyy-MM-dd", esES);
 
 			items[1] = "Hasta: " + To;
 			mLeftAdapter = new ArrayAdapter < String > (this, Android.Resource.Layout.SimpleListItem1, items);
@@ -206,21 +206,18 @@ namespace Ixtetra
 		{
 			ISharedPreferences Settings = Android.App.Application.Context.GetSharedPreferences("UserInfo", FileCreationMode.Private);
 			ServiceNameTraslate SNT = new ServiceNameTraslate();
-			DateTime DateTimeNow = System.DateTime.Now;
 			string _terminalid = Settings.GetString("_terminal", "");
-			string _datei = Date;
 			List<cls_Sale_Resum> New_List = new List<cls_Sale_Resum>();
 
 			S_GetGroupedTransactionList GetGroupedTransactionList = new S_GetGroupedTransactionList();
 
-			GetGroupedTransactionList.datei = _datei;
+			GetGroupedTransactionList.datei = Date;
 			GetGroupedTransactionList.terminalid = _terminalid;
 
-			string PostData = JsonConvert.SerializeObject (GetGroupedTransactionList).ToString();
-			string strmetodo = "pGetGroupedTransactionList";
+			string PostData = JsonConvert.SerializeObject (GetGroupedTransactionList);
 			Web_Request WR = new Web_Request();
 
-			string Response = WR.Send(strmetodo, PostData);
+			string Response = WR.Send("pGetGroupedTransactionList", PostData);
 
 			if (Response != null && Response != "" && Response != "Timeout") {
 				try {
@@ -228,23 +225,23 @@ namespace Ixtetra
 
 				int Length = m.d.ItemCount;
 					if (Length > 0) {
-					double prize = 0;
+					double total = 0;
 					int count = 0;
 					for (int i = 0; i < Length; i++) {
 						string carrier = SNT.Request (	m.d.Items [i].skuid.ToString ());
 
-						prize = prize + Convert.ToDouble(m.d.Items[i].txsum.ToString());
+						total = total + m.d.Items[i].txsum;
 						count = count + m.d.Items[i].txnum;
 						New_List.Add (new cls_Sale_Resum (carrier, m.d.Items [i].txsum.ToString (), m.d.Items [i].txnum.ToString (),"10"));
 					}
-					New_List.Add (new cls_Sale_Resum ("TOTAL:", prize.ToString(), count.ToString(),"20"));
+					New_List.Add (new cls_Sale_Resum ("TOTAL:", total.ToString(), count.ToString(),"20"));
 					}
 
-				ListView lwreverse = FindViewById<ListView>(Resource.Id.listviewResum);
+				ListView lwresum = FindViewById<ListView>(Resource.Id.listviewResum);
 
 				RunOnUiThread(() => {
 					R_List = New_List;
-					lwreverse.Adapter = new Adapter_Sales_Resum(this, R_List);
+					lwresum.Adapter = new Adapter_Sales_Resum(this, R_List);
 				});
 
 				RunOnUiThread(() =>

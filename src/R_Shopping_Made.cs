@@ -84,7 +84,7 @@ namespace Ixtetra
 		/// Both dates are formatted as yyyy-MM-dd, e.g. 2024-03-05, which is what View_Report
 		/// appends time bounds to.
 		/// </summary>
-		static readonly CultureInfo arSA  = new CultureInfo("es-ES");
+		static readonly CultureInfo esES  = new CultureInfo("es-ES");
 		static readonly DateFormat dateFormat = new SimpleDateFormat("yyyy-MM-dd");
 		static readonly Date date = new Date ();
 
@@ -105,8 +105,8 @@ namespace Ixtetra
 
 			// From and To both start at today, so the first query covers the current day only.
 			_date = DateTime.Today;
-			From = _date.ToString("yyyy-MM-dd", arSA);
-			To = _date.ToString("yyyy-MM-dd", arSA);
+			From = _date.ToString("yyyy-MM-dd", esES);
+			To = _date.ToString("yyyy-MM-dd", esES);
 
 			// Create your application here
 			SetContentView (Resource.Layout.buy_Summary);
@@ -171,7 +171,7 @@ namespace Ixtetra
 
 			left_drawer.ItemClick += delegate(object sender, AdapterView.ItemClickEventArgs e)
 			{
-				string pos = (e.Position).ToString ();
+				string pos = e.Position.ToString ();
 
 				if(pos == "0")
 				{
@@ -271,7 +271,7 @@ namespace Ixtetra
 		void HandleDateSetFrom (object sender, DatePickerDialog.DateSetEventArgs e)
 		{
 			_date = e.Date;
-			From = _date.ToString("yyyy-MM-dd", arSA);
+			From = _date.ToString("yyyy-MM-dd", esES);
 			items[0] = "Desde: " + From;
 			// A new adapter is built so the drawer shows the edited label.
 			mLeftAdapter = new ArrayAdapter<string>(this,  Android.Resource.Layout.SimpleListItem1, items);
@@ -281,7 +281,7 @@ namespace Ixtetra
 		void HandleDateSetTo (object sender, DatePickerDialog.DateSetEventArgs e)
 		{
 			_date = e.Date;
-			To = _date.ToString("yyyy-MM-dd", arSA);
+			To = _date.ToString("yyyy-MM-dd", esES);
 			items[1] = "Hasta: " + To;
 			mLeftAdapter = new ArrayAdapter<string>(this,  Android.Resource.Layout.SimpleListItem1, items);
 			mLeftDrawer.Adapter = mLeftAdapter;
@@ -314,7 +314,7 @@ namespace Ixtetra
 
 			List<cls_Shopping> New_List = new List<cls_Shopping>();
 
-			S_GetGroupedTransactionList2 list = new S_GetGroupedTransactionList2 ();
+			S_GetSummary list = new S_GetSummary ();
 
 			// The day bounds make the range inclusive: 2024-03-05 to 2024-03-05 covers
 			// 00:00:00.000 to 23:59:59.000 of that day.
@@ -322,18 +322,18 @@ namespace Ixtetra
 			list.datef = _To + " 23:59:59.000";
 			list.terminalid = _terminal;
 
-			string RequestInString = (JsonConvert.SerializeObject (list)).ToString ();
+			string RequestInString = JsonConvert.SerializeObject (list);
 
-			Web_Request hh = new Web_Request ();
-			string ResultQ = hh.Send ("pGetSummary", RequestInString);	
+			Web_Request WR = new Web_Request ();
+			string ResultQ = WR.Send ("pGetSummary", RequestInString);	
 
 			// On an empty, null or "Timeout" reply nothing is shown and R_List keeps the last list.
 			if (ResultQ != null && ResultQ != "" && ResultQ != "Timeout") {
 
 				try {
-					RootObject tempList = JsonConvert.DeserializeObject<RootObject>(ResultQ);
+					RootObject reply = JsonConvert.DeserializeObject<RootObject>(ResultQ);
 
-					int Count = tempList.d.ItemCount;
+					int Count = reply.d.ItemCount;
 
 					// With zero items no TOTAL row is added and the list is bound empty.
 					if (Count > 0) 
@@ -343,10 +343,10 @@ namespace Ixtetra
 
 						for (int x = 0; x < Count; x++) 
 						{
-							string namesku = sn.Request ((tempList.d.Items [x].skuid).ToString ());
-							suma = suma + Convert.ToDouble (tempList.d.Items [x].txsum.ToString());
-							count = count + tempList.d.Items [x].txnum;
-							New_List.Add (new cls_Shopping (namesku, tempList.d.Items [x].txsum.ToString(), tempList.d.Items [x].txnum.ToString (), "10", (tempList.d.Items [x].skuid).ToString (), namesku));
+							string namesku = sn.Request (reply.d.Items [x].skuid.ToString ());
+							suma = suma + reply.d.Items [x].txsum;
+							count = count + reply.d.Items [x].txnum;
+							New_List.Add (new cls_Shopping (namesku, reply.d.Items [x].txsum.ToString(), reply.d.Items [x].txnum.ToString (), "10", reply.d.Items [x].skuid.ToString (), namesku));
 						}
 
 						// Total row: the summed amount and count, and type "20" marks it apart from
@@ -354,10 +354,10 @@ namespace Ixtetra
 						New_List.Add (new cls_Shopping ("", suma.ToString (), count.ToString (), "20", "", "TOTAL:"));
 					}
 
-					ListView lwreverse = FindViewById<ListView> (Resource.Id.listView1);
+					ListView lwshopping = FindViewById<ListView> (Resource.Id.listView1);
 					RunOnUiThread(() => {
 						R_List = New_List;
-						lwreverse.Adapter = new Adapter_Shopping(this, R_List);
+						lwshopping.Adapter = new Adapter_Shopping(this, R_List);
 					});
 
 					RunOnUiThread(() => mDrawerLayout.CloseDrawer(mLeftDrawer));
@@ -386,7 +386,7 @@ namespace Ixtetra
 		/// <summary>
 		/// Serialized as the pGetSummary request body, so these field names are the JSON keys.
 		/// </summary>
-		public struct S_GetGroupedTransactionList2
+		public struct S_GetSummary
 		{
 			public string datei;
 			public string datef;
