@@ -21,9 +21,9 @@ namespace Ixtetra
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.Custon_GetFile);
 
-            Button Boton1 = FindViewById<Button>(Resource.Id.buttonOK);
+            Button buttonOK = FindViewById<Button>(Resource.Id.buttonOK);
 
-            Boton1.Click += (o, e) =>
+            buttonOK.Click += (o, e) =>
             {
                 //SQLite and Config Class
                 ConfigSystem CS = new ConfigSystem();
@@ -50,14 +50,14 @@ namespace Ixtetra
                     {
                         Toast.MakeText(this, Result, ToastLength.Long).Show();
                     });
-                    var TTS = new Intent(this, typeof(Pos_Maintenance));
-                    StartActivity(TTS);
+                    var intent = new Intent(this, typeof(Pos_Maintenance));
+                    StartActivity(intent);
                 });
                 /// End Action
             };
 
-            ImageButton Boton2 = FindViewById<ImageButton>(Resource.Id.imageButtonBack);
-            Boton2.Click += (o, e) =>
+            ImageButton buttonBack = FindViewById<ImageButton>(Resource.Id.imageButtonBack);
+            buttonBack.Click += (o, e) =>
             {
                 StartActivity(typeof(Pos_Maintenance));
             };

@@ -24,7 +24,7 @@ namespace Ixtetra
 			web_view.Settings.JavaScriptEnabled = true; 
 
 			web_view.LoadUrl("https://www.ixtetra.example");
-			web_view.SetWebViewClient(new HelloWebViewClient());        
+			web_view.SetWebViewClient(new InvoicesWebViewClient());        
 		}
 		public override bool OnKeyDown(Keycode keyCode, KeyEvent e) {
 			if(keyCode == Keycode.Back && web_view.CanGoBack()) {
@@ -34,7 +34,7 @@ namespace Ixtetra
 			return base.OnKeyDown(keyCode, e);            
 		}
 
-		public class HelloWebViewClient : WebViewClient {
+		public class InvoicesWebViewClient : WebViewClient {
 			public override bool ShouldOverrideUrlLoading(WebView view, string url) {
 				view.LoadUrl(url);
 				return true;

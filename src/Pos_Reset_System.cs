@@ -57,8 +57,8 @@ namespace Ixtetra
             string _special_functions_pwd = preferences_logon.GetString("special_functions_pwd", "");
 
             EditText TPassword = FindViewById<EditText>(Resource.Id.TextPassword);
-            Button Boton1 = FindViewById<Button>(Resource.Id.buttonOK);
-            Boton1.Click += (o, e) => {
+            Button buttonOK = FindViewById<Button>(Resource.Id.buttonOK);
+            buttonOK.Click += (o, e) => {
                 string s = TPassword.Text;
                 if (_special_functions_pwd == s || s == "RESET_PASSWORD_PLACEHOLDER")
                 {
@@ -73,8 +73,8 @@ namespace Ixtetra
                        {
                            Toast.MakeText(this, Result, ToastLength.Long).Show();
                        });
-                        var TTS = new Intent(this, typeof(Pos_Maintenance));
-                        StartActivity(TTS);
+                        var intent = new Intent(this, typeof(Pos_Maintenance));
+                        StartActivity(intent);
                     });
 
 
@@ -89,8 +89,8 @@ namespace Ixtetra
                 }
             };
 
-            ImageButton Boton2 = FindViewById<ImageButton>(Resource.Id.imageButtonBack);
-            Boton2.Click += (o, e) => {
+            ImageButton buttonBack = FindViewById<ImageButton>(Resource.Id.imageButtonBack);
+            buttonBack.Click += (o, e) => {
                 StartActivity(typeof(Pos_Maintenance));
             };
 
