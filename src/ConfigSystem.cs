@@ -85,51 +85,39 @@ namespace Ixtetra{
 				GetFile.Result Result_file = GF.Request(_reference, _server);
 
 				if (Result_file._key != null && Result_file._key != "Timeout" && Result_file._key != "ConnectFailure") {
-					String _terminal = Result_file._terminal;
-					String _username = Result_file._username;
-					String _password = Result_file._password;
-					String _key = Result_file._key;
-					String _pwd_in_screensaver = Result_file._pwd_in_screensaver;
-					String _ip = Result_file._ip;
-                        String _special_functions_pwd = Result_file.special_functions_pwd;
-                        String _sim_card = Result_file._sim_card;
-					String _print_enable = Result_file._print_enable;
-					String _print_name = Result_file._print_name;
 
 					//Insert Setup Values
 					var data = new UserInfo ();
-					data.terminal = _terminal;
-					data.username = _username;
-					data.password = _password;
-					data.key = _key;
-					data.pwd_in_screensaver = _pwd_in_screensaver;
-					data.special_functions_pwd = _special_functions_pwd;
-					data.ip = _ip;
-					data.sim_card = _sim_card;
-					data.print_enable = _print_enable;
-					data.print_name = _print_name;
+					data.terminal = Result_file._terminal;
+					data.username = Result_file._username;
+					data.password = Result_file._password;
+					data.key = Result_file._key;
+					data.pwd_in_screensaver = Result_file._pwd_in_screensaver;
+					data.special_functions_pwd = Result_file.special_functions_pwd;
+					data.ip = Result_file._ip;
+					data.sim_card = Result_file._sim_card;
+					data.print_enable = Result_file._print_enable;
+					data.print_name = Result_file._print_name;
 
 					sql.insertUserInfo (data, dbPath);
 
-					editor_preferences_logon.PutString("_terminal", _terminal);
-					editor_preferences_logon.PutString("UserName", _username);
-					editor_preferences_logon.PutString("Password", _password);
-					editor_preferences_logon.PutString("_Key", _key);
-					editor_preferences_logon.PutString("special_functions_pwd", _special_functions_pwd);
-					editor_preferences_logon.PutString("URL", _ip);		
-					editor_preferences_logon.PutString("print_enable", _print_enable);
-					editor_preferences_logon.PutString("print_name", _print_name);
+					editor_preferences_logon.PutString("_terminal", Result_file._terminal);
+					editor_preferences_logon.PutString("UserName", Result_file._username);
+					editor_preferences_logon.PutString("Password", Result_file._password);
+					editor_preferences_logon.PutString("_Key", Result_file._key);
+					editor_preferences_logon.PutString("special_functions_pwd", Result_file.special_functions_pwd);
+					editor_preferences_logon.PutString("URL", Result_file._ip);		
+					editor_preferences_logon.PutString("print_enable", Result_file._print_enable);
+					editor_preferences_logon.PutString("print_name", Result_file._print_name);
 
 					editor_preferences_logon.Apply();
 
 					//Fill Table Offer
 					GetMenu GM = new GetMenu();
 
-				    string _FTP_USER = Result_file._ftp_user;
-                    string _FTP_PASS = Result_file._ftp_pass;
                     string _FTP_SERVER = "ftp://" + Result_file._ftp_url + Result_file._ftp_images_dir;
                     string _reference_menu = Result_file._username;
-					if (GM.Request(_reference_menu, _server, _FTP_USER, _FTP_PASS, _FTP_SERVER, Result_file._filter_frametype)) {
+					if (GM.Request(_reference_menu, _server, Result_file._ftp_user, Result_file._ftp_pass, _FTP_SERVER, Result_file._filter_frametype)) {
 						Finish = "Archivo Configurado";
 					} else {
 						Finish = "Conexion Fallida (103)";

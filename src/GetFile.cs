@@ -56,7 +56,7 @@ namespace Ixtetra{
 			};
 			Result _Result = new Result ();
 
-			string s= JsonConvert.SerializeObject(_s_pGetFile).ToString();
+			string s= JsonConvert.SerializeObject(_s_pGetFile);
 
 			Web_Request Send_Request = new Web_Request ();
 			String Result = "";
@@ -74,16 +74,16 @@ namespace Ixtetra{
 			if (Result != null && Result != "" && Result != "Timeout" && Result != "ConnectFailure") {
 				R_GetFiles _pGetFile = JsonConvert.DeserializeObject<R_GetFiles> (Result);
 				byte[] base64EncodedBytes = System.Convert.FromBase64String (_pGetFile.d.file);
-				string test = System.Text.Encoding.UTF8.GetString (base64EncodedBytes);
+				string fileText = System.Text.Encoding.UTF8.GetString (base64EncodedBytes);
 
 				System.Collections.Generic.Dictionary<string,string> Data_File_Dictionary = new System.Collections.Generic.Dictionary<string, string> ();
-				String[] lines = test.Split ('\r');
+				String[] lines = fileText.Split ('\r');
 				int len = lines.Length;
 				len = len - 1;
 				for (int i = 0; i < len; i++) {
 					string[] Data_Line = lines [i].Split (',');
-					string key = Data_Line [0].Trim ().ToString ();
-					string value = Data_Line [1].Trim ().ToString ();
+					string key = Data_Line [0].Trim ();
+					string value = Data_Line [1].Trim ();
 					Data_File_Dictionary.Add (key, value);
 				}
 				string _tpv_num = "";

@@ -56,7 +56,7 @@ namespace Ixtetra{
 			};
 
 			//Json to Call web service
-			string s= JsonConvert.SerializeObject(_s_GetOffer).ToString();
+			string s= JsonConvert.SerializeObject(_s_GetOffer);
 
 			//Object to call web service
 			Web_Request Send_Request = new Web_Request ();
@@ -91,46 +91,31 @@ namespace Ixtetra{
 					/*array Items to insert */ 
 					int _len = _items.Count;
 					for (int i = 0; i < _len; i++) {
-						int _skuid = _items [i].skuid;
-						string _operatorName = _items [i].operatorName;
-						int _countryid = _items [i].countryid;
-						int _categoryid = _items [i].categoryid;
-						int _position = _items [i].position;
-						int _frameid = _items [i].frameid;
-						string _prefix = _items [i].prefix;
-						int _length = _items [i].length;
-						string _phonemask = _items [i].phonemask;
-						string _availableamounts = _items [i].availableamounts;
-						int _reversionallowed = _items [i].reversionallowed;
 
 						string[] values = Filter_Frametype.Split(':');
-						int Check_Frametype = Array.IndexOf(values, _frameid.ToString());
+						int Check_Frametype = Array.IndexOf(values, _items [i].frameid.ToString());
 						if(Check_Frametype > -1) {
 							//Insert Products
 							sql.insertMenuInfo (new MenuInfo {
-								skuid = _skuid,
-								operatorName = _operatorName,
-								countryid = _countryid,
-								categoryid = _categoryid,
-								position = _position,
-								frameid = _frameid,
-								prefix = _prefix,
-								length = _length,
-								phonemask = _phonemask,
-								availableamounts = _availableamounts,
-								reversionallowed = _reversionallowed
+								skuid = _items [i].skuid,
+								operatorName = _items [i].operatorName,
+								countryid = _items [i].countryid,
+								categoryid = _items [i].categoryid,
+								position = _items [i].position,
+								frameid = _items [i].frameid,
+								prefix = _items [i].prefix,
+								length = _items [i].length,
+								phonemask = _items [i].phonemask,
+								availableamounts = _items [i].availableamounts,
+								reversionallowed = _items [i].reversionallowed
 							}, dbPath);
 
-							string _skuid_image = "prod" + _skuid + ".jpg";
+							string _skuid_image = "prod" + _items [i].skuid + ".jpg";
 
 							FTP_Client _FTP = new FTP_Client(); 
 
-							string UID = FTP_USER; 
-							string PWD = FTP_PASS;  
-							string fileToDownload = FTP_SERVER + _skuid_image;        
-							string localPath = _skuid_image;
 								
-							_FTP.DownloadFile(UID,PWD,fileToDownload,localPath);
+							_FTP.DownloadFile(FTP_USER,FTP_PASS,FTP_SERVER + _skuid_image,_skuid_image);
 						}
 					}
 					return true;

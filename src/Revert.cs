@@ -52,17 +52,17 @@ namespace Ixtetra
         private List<cls_Reverse> R_List = new List<cls_Reverse>();
         private void View_Options()
         {
-            SQL R = new SQL();
+            SQL sql = new SQL();
             string dbPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "db_sqlnet.db");
             DateTime DateTimeNow = System.DateTime.Now;
             DateTime before24H = DateTimeNow.Add(new System.TimeSpan(-24, 0, 0));
             string before24HString = DateTimeSQLite(before24H);
-            R.DeleteOldTransaction(dbPath, before24HString);
+            sql.DeleteOldTransaction(dbPath, before24HString);
 
-            DateTime before30M = DateTimeNow.Add(new System.TimeSpan(-1, 0, 0));
-            string before30MString = DateTimeSQLite(before30M);
+            DateTime before1H = DateTimeNow.Add(new System.TimeSpan(-1, 0, 0));
+            string before1HString = DateTimeSQLite(before1H);
             string DateTimeNowString = DateTimeSQLite(DateTimeNow);
-            IEnumerable<Transaction> registered = R.GetReverseOption(dbPath, before30MString, DateTimeNowString);
+            IEnumerable<Transaction> registered = sql.GetReverseOption(dbPath, before1HString, DateTimeNowString);
             foreach (var item in registered)
             {
                 R_List.Add(new cls_Reverse(item.originalOpReference, item.amount, item.operatorId, item.MSISDN, item.originalOpDate));
@@ -120,7 +120,7 @@ namespace Ixtetra
             {
                 ISharedPreferences Settings = Android.App.Application.Context.GetSharedPreferences("UserInfo", FileCreationMode.Private);
 
-                GetMD5 HM = new GetMD5();
+                GetMD5 md5 = new GetMD5();
                 DateTime DateTimeNow = System.DateTime.Now;
                 string UserName = Settings.GetString("UserName", "");
                 string Password = Settings.GetString("Password", "");
@@ -131,37 +131,29 @@ namespace Ixtetra
 
                 string localRef = DateTimeNow.ToString("MddHHmmss");
                 string date = DateTimeNow.ToString("ddMMyyyy");
-                string date1 = DateTimeNow.ToString("HHmmss");
-                string _hash = HM.Request(UserName, localRef, Password, Key);
-                string _MSISDNDestination = Phone;
-                string _operatorId = Carrier;
-                string _amount = Amount + "00";
-                string _originalOpReference = ID;
-                string _originalOpDate = Date;
 
                 S_pRevert pRevert = new S_pRevert();
                 S_pRevert_Data pRevertData = new S_pRevert_Data();
                 pRevertData.user = UserName;
                 pRevertData.password = Password;
                 pRevertData.terminal = _terminal;
-                pRevertData.hash = _hash;
+                pRevertData.hash = md5.Request(UserName, localRef, Password, Key);
                 pRevertData.localRef = localRef;
                 pRevertData.date = date;
-                pRevertData.time = date1;
-                pRevertData.MSISDNDestination = _MSISDNDestination;
-                pRevertData.operatorId = _operatorId;
-                pRevertData.amount = _amount;
-                pRevertData.originalOpReference = _originalOpReference;
-                pRevertData.originalOpDate = _originalOpDate;
+                pRevertData.time = DateTimeNow.ToString("HHmmss");
+                pRevertData.MSISDNDestination = Phone;
+                pRevertData.operatorId = Carrier;
+                pRevertData.amount = Amount + "00";
+                pRevertData.originalOpReference = ID;
+                pRevertData.originalOpDate = Date;
 
                 pRevertData.getTicket = "false";
                 pRevert.q = pRevertData;
 
-                string PostData = JsonConvert.SerializeObject(pRevert).ToString();
-                string strmetodo = "pRevert";
+                string PostData = JsonConvert.SerializeObject(pRevert);
                 Web_Request WR = new Web_Request();
 
-                string Response = WR.Send(strmetodo, PostData);
+                string Response = WR.Send("pRevert", PostData);
 
                 if (Response != null && Response != "")
                 {
@@ -175,8 +167,8 @@ namespace Ixtetra
                     if (m.d.RevertResult.resultCode == 20)
                     {
                         string dbPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "db_sqlnet.db");
-                        SQL S_ = new SQL();
-                        S_.MarkReversedTransaction(dbPath, Convert.ToInt32(ID));
+                        SQL sql = new SQL();
+                        sql.MarkReversedTransaction(dbPath, Convert.ToInt32(ID));
 
                         if (print_enable == "1")
                         {
@@ -191,21 +183,18 @@ namespace Ixtetra
                                     try
                                     {
                                         Print Pt = new Print();
-                                        string _p_name = _print_name;
-                                        string _p_date = DateTimeNow.ToString("yyyy-MM-dd");
 
                                         S_Print PGetTicket = new S_Print();
-                                        PGetTicket.date = _p_date;
+                                        PGetTicket.date = DateTimeNow.ToString("yyyy-MM-dd");
                                         PGetTicket.localref = localRef;
                                         PGetTicket.terminalid = _terminal;
 
-                                        string PostData1 = JsonConvert.SerializeObject(PGetTicket).ToString();
-                                        string stringtoprint = "pGetTicket";
+                                        string PostData1 = JsonConvert.SerializeObject(PGetTicket);
 
-                                        string Ticket = WR.Send(stringtoprint, PostData1);
+                                        string Ticket = WR.Send("pGetTicket", PostData1);
 
                                         S_Toprint ST = JsonConvert.DeserializeObject<S_Toprint>(Ticket);
-                                        string stringToprint = ST.d.ToString();
+                                        string stringToprint = ST.d;
                                         stringToprint = stringToprint.Replace(@"\n", "\n");
                                         stringToprint = stringToprint.Replace(@"\B", "\x1B" + "E" + "\x01");
                                         stringToprint = stringToprint.Replace(@"\b", "\x1B" + "E" + "\x00");
@@ -215,7 +204,7 @@ namespace Ixtetra
 
                                         stringToprint += "\x1B" + "d" + "\x04";
 
-                                        Pt.Send(_p_name, stringToprint);
+                                        Pt.Send(_print_name, stringToprint);
                                     }
                                     catch
                                     {

@@ -65,7 +65,7 @@ namespace Ixtetra
 					try {
 			
                                     ISharedPreferences preferences_logon = Android.App.Application.Context.GetSharedPreferences("UserInfo", FileCreationMode.Private);
-			GetMD5 md5a = new GetMD5 ();
+			GetMD5 md5 = new GetMD5 ();
                         
                         DateTime current = DateTime.Now;
 
@@ -78,12 +78,12 @@ namespace Ixtetra
 						string Tdate = current.ToString ("ddMMyyyy");
 						string Ttime = current.ToString ("HHmmss");
 
-						string _HashIn = md5a.Request (_username, TlocalRef, _password, _key);
+						string _HashIn = md5.Request (_username, TlocalRef, _password, _key);
 
 
 						String _URL = preferences_logon.GetString("URL", "");
 
-						S_pQuery par3 = new S_pQuery {
+						S_pQuery query = new S_pQuery {
 								q = new S_pQuery_Data {
 									user = _username,
 									password = _password,
@@ -99,7 +99,7 @@ namespace Ixtetra
 								}
 						};
 
-					string json = JsonConvert.SerializeObject(par3).ToString();
+					string json = JsonConvert.SerializeObject(query);
 
 					String Result = "";
 					String _URL_Full = _URL + ":7571/expos/psupportJSON.asmx/pQuery";
@@ -107,8 +107,7 @@ namespace Ixtetra
 
                     using (var httpClient = new System.Net.Http.HttpClient())
                     {
-                        TimeSpan Tcontainer = TimeSpan.FromSeconds(10);
-                        httpClient.Timeout = Tcontainer;
+                        httpClient.Timeout = TimeSpan.FromSeconds(10);
 
 						System.Net.Http.HttpResponseMessage Response = httpClient.PostAsync(_URL_Full, new System.Net.Http.StringContent(json, Encoding.UTF8, "application/json")).Result;  
 
